@@ -100,7 +100,7 @@ namespace TextCompare
             timer.Start();
 
             UserLabel.Content = Environment.UserDomainName + @"\" + Environment.UserName;
-            DateLabel.Content = DateTime.Now.ToString("HH:mm:ss");
+            DateLabel.Content = DateTime.Now.ToShortDateString();
             WeekdayLabel.Content = DateTime.Now.DayOfWeek;
             ClockLabel.Content = DateTime.Now.ToShortTimeString();
 
@@ -216,7 +216,7 @@ namespace TextCompare
 
         void Timer_Tick(object sender, EventArgs e)
         {
-            DateLabel.Content = DateTime.Now.ToString("HH:mm:ss");
+            DateLabel.Content = DateTime.Now.ToShortDateString();
             WeekdayLabel.Content = DateTime.Now.DayOfWeek;
             ClockLabel.Content = DateTime.Now.ToShortTimeString();
         }
@@ -748,9 +748,7 @@ namespace TextCompare
                     {
                         _refreshAt = _refreshStart;
 
-                        // When both counts are equal, neither branch runs and no line is coloured
-                        // in Diff mode.
-                        if (countUnMatch > countMatch)
+                        if (countUnMatch >= countMatch)
                         {
                             rTxt.SelectAll();
                             rTxt.SelectionBackColor = color2;
@@ -849,7 +847,7 @@ namespace TextCompare
                     // is selected as 5 + 3 characters.
                     int lc = countLength + 2;
 
-                    if (notFoundCount > changedCount)
+                    if (notFoundCount >= changedCount)
                     {
                         rTxt.SelectAll();
                         rTxt.SelectionBackColor = color2;
@@ -1164,14 +1162,13 @@ namespace TextCompare
 
             if (txt.Text.Length > 0)
             {
-                // The search uses the trimmed text, but the selection length below uses the
-                // untrimmed length. Leading or trailing spaces therefore widen the selection.
+                // The search uses the trimmed text, and the selection below takes its length.
                 retVal = FindMyText(txt.Text.Trim(), startIndex, rTxt.Text.Length, searchEnd, rTxt);
             }
 
             if (retVal >= 0)
             {
-                int indexToText = txt.Text.Length;
+                int indexToText = txt.Text.Trim().Length;
                 rTxt.Select(retVal, indexToText);
                 startIndex = retVal + indexToText;
             }

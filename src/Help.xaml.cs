@@ -1,0 +1,10 @@
+namespace TextCompare
+{
+    public sealed partial class Help
+    {
+        public Help()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TextCompare
+{
+    public sealed partial class OptionsWindow
+    {
+        public OptionsWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
