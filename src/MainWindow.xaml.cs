@@ -75,7 +75,7 @@ namespace TextCompare
         private static int _refreshStart = 10;
 
         [DllImport("kernel32.dll")]
-        private static extern bool SetProcessWorkingSetSize(IntPtr proc, int min, int max);
+        private static extern bool SetProcessWorkingSetSize(IntPtr proc, IntPtr min, IntPtr max);
 
         [DllImport("User32.dll")]
         public static extern int GetScrollPos(IntPtr hWnd, int nBar);
@@ -165,11 +165,11 @@ namespace TextCompare
                 // 4 adds a mode from 1 to 4 matching the four compare buttons.
                 if (cmdArgumentsFromCLI.Length == 3)
                 {
-                    _fromCommandLine = true;
                     string cmd1 = cmdArgumentsFromCLI[1].ToString();
                     string cmd2 = cmdArgumentsFromCLI[2].ToString();
                     if (File.Exists(cmd1) && File.Exists(cmd2))
                     {
+                        _fromCommandLine = true;
                         LeftPathBox.Text = cmd1;
                         RightPathBox.Text = cmd2;
                         // Raising Click runs the same handler as a user click. The button's Name
@@ -183,7 +183,6 @@ namespace TextCompare
                 }
                 if (cmdArgumentsFromCLI.Length == 4)
                 {
-                    _fromCommandLine = true;
                     string cmd1 = cmdArgumentsFromCLI[1].ToString();
                     string cmd2 = cmdArgumentsFromCLI[2].ToString();
                     // A non-numeric mode makes Convert.ToInt32 throw, and the catch below shows
@@ -194,6 +193,7 @@ namespace TextCompare
                         (File.Exists(cmd1) && File.Exists(cmd2) && cmd3 == 3) ||
                         (File.Exists(cmd1) && File.Exists(cmd2) && cmd3 == 4))
                     {
+                        _fromCommandLine = true;
                         LeftPathBox.Text = cmd1;
                         RightPathBox.Text = cmd2;
 
@@ -341,7 +341,7 @@ namespace TextCompare
 
             // A new search text first asks Windows to trim the process working set. Passing -1 for
             // both sizes requests that.
-            SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+            SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, (IntPtr)(-1), (IntPtr)(-1));
             _lastLeftSearch = FindLeftBox.Text;
             _leftSearchStart = 0;
             _leftSearchEnd = 0;
@@ -357,7 +357,7 @@ namespace TextCompare
                 return;
             }
 
-            SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+            SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, (IntPtr)(-1), (IntPtr)(-1));
             _lastRightSearch = FindRightBox.Text;
             _rightSearchStart = 0;
             _rightSearchEnd = 0;
@@ -702,7 +702,7 @@ namespace TextCompare
 
             GC.Collect();
 
-            SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, -1, -1);
+            SetProcessWorkingSetSize(Process.GetCurrentProcess().Handle, (IntPtr)(-1), (IntPtr)(-1));
         }
 
         void ResetDisplayBoxProperties()
@@ -1181,10 +1181,10 @@ namespace TextCompare
 
         int FindMyText(string txtToSearch, int searchStart, int searchEnd, int retVal, Forms.RichTextBox rTxt)
         {
-            // On a continued search, Undo is called on the box before the next Find.
+            // On a continued search, the previous match is deselected before the next Find.
             if (searchStart > 0 && searchEnd > 0 && retVal >= 0)
             {
-                rTxt.Undo();
+                rTxt.DeselectAll();
             }
 
             int returnValue = -1;
