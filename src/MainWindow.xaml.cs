@@ -165,8 +165,8 @@ namespace TextCompare
                 // 4 adds a mode from 1 to 4 matching the four compare buttons.
                 if (cmdArgumentsFromCLI.Length == 3)
                 {
-                    string cmd1 = cmdArgumentsFromCLI[1].ToString();
-                    string cmd2 = cmdArgumentsFromCLI[2].ToString();
+                    string cmd1 = cmdArgumentsFromCLI[1];
+                    string cmd2 = cmdArgumentsFromCLI[2];
                     if (File.Exists(cmd1) && File.Exists(cmd2))
                     {
                         _fromCommandLine = true;
@@ -183,8 +183,8 @@ namespace TextCompare
                 }
                 if (cmdArgumentsFromCLI.Length == 4)
                 {
-                    string cmd1 = cmdArgumentsFromCLI[1].ToString();
-                    string cmd2 = cmdArgumentsFromCLI[2].ToString();
+                    string cmd1 = cmdArgumentsFromCLI[1];
+                    string cmd2 = cmdArgumentsFromCLI[2];
                     // A non-numeric mode makes Convert.ToInt32 throw, and the catch below shows
                     // the help text.
                     int cmd3 = Convert.ToInt32(cmdArgumentsFromCLI[3]);
@@ -372,7 +372,7 @@ namespace TextCompare
         void LeftTextBox_VScroll(object sender, EventArgs e)
         {
             Forms.RichTextBox box = sender as Forms.RichTextBox;
-            if (box.Focused && Convert.ToBoolean(SyncScrollMenuItem.IsChecked))
+            if (box.Focused && SyncScrollMenuItem.IsChecked)
             {
                 int position = GetScrollPos(LeftTextBox.Handle, SbVert);
                 // WM_VSCROLL carries the position in the high 16 bits and the request code in the
@@ -386,7 +386,7 @@ namespace TextCompare
         void RightTextBox_VScroll(object sender, EventArgs e)
         {
             Forms.RichTextBox box = sender as Forms.RichTextBox;
-            if (box.Focused && Convert.ToBoolean(SyncScrollMenuItem.IsChecked))
+            if (box.Focused && SyncScrollMenuItem.IsChecked)
             {
                 int position = GetScrollPos(RightTextBox.Handle, SbVert);
                 position <<= 16;
@@ -419,8 +419,8 @@ namespace TextCompare
             {
                 // The files are read twice: as line arrays for comparison, and as whole text for
                 // the boxes. The line counts in both must agree for the indices to line up.
-                _leftFileLines = (File.ReadAllLines(file1));
-                _rightFileLines = (File.ReadAllLines(file2));
+                _leftFileLines = File.ReadAllLines(file1);
+                _rightFileLines = File.ReadAllLines(file2);
 
                 LeftLineCountLabel.Content = $@"Lines : {_leftFileLines.Count()}";
                 RightLineCountLabel.Content = $@"Lines : {_rightFileLines.Count()}";
@@ -739,7 +739,7 @@ namespace TextCompare
 
                 // In filtered modes the box shows list2, so the indices in changed and notFound
                 // are positions in list2, not file line numbers.
-                rTxt.Lines = list2.ToArray();
+                rTxt.Lines = lines;
                 string getLine = string.Empty;
 
                 if (filtered)
@@ -760,7 +760,7 @@ namespace TextCompare
 
                                 // The selection length is the displayed line length, which already
                                 // includes the number prefix added by Compare.
-                                getLine = lines[idx].ToString();
+                                getLine = lines[idx];
                                 int getAmount = getLine.Length;
 
                                 rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), getAmount);
@@ -785,7 +785,7 @@ namespace TextCompare
                             {
                                 int idx = notFound[i];
 
-                                getLine = lines[idx].ToString();
+                                getLine = lines[idx];
                                 int getAmount = getLine.Length;
 
                                 rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), getAmount);
@@ -854,7 +854,7 @@ namespace TextCompare
 
                         for (int i = 0; i < changed.Count; i++)
                         {
-                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lc + original[changed[i]].ToString().Length);
+                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lc + original[changed[i]].Length);
                             rTxt.SelectionBackColor = color1;
 
                             if (i == _refreshAt)
@@ -873,7 +873,7 @@ namespace TextCompare
 
                         for (int i = 0; i < notFound.Count; i++)
                         {
-                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lc + original[notFound[i]].ToString().Length);
+                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lc + original[notFound[i]].Length);
                             rTxt.SelectionBackColor = color2;
 
                             if (i == _refreshAt)
@@ -889,7 +889,7 @@ namespace TextCompare
 
                     for (int i = 0; i < unchanged.Count(); i++)
                     {
-                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(unchanged[i]), lc + original[unchanged[i]].ToString().Length);
+                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(unchanged[i]), lc + original[unchanged[i]].Length);
                         rTxt.SelectionBackColor = System.Drawing.Color.WhiteSmoke;
 
                         // Unlike the loops above, this repaints after every unchanged line.
@@ -906,7 +906,7 @@ namespace TextCompare
 
                     for (int i = 0; i < notFound.Count; i++)
                     {
-                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lc + original[notFound[i]].ToString().Length);
+                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lc + original[notFound[i]].Length);
                         rTxt.SelectionBackColor = color2;
 
                         if (i == _refreshAt)
@@ -919,7 +919,7 @@ namespace TextCompare
 
                     for (int i = 0; i < changed.Count; i++)
                     {
-                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lc + original[changed[i]].ToString().Length);
+                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lc + original[changed[i]].Length);
                         rTxt.SelectionBackColor = color1;
 
                         if (i == _refreshAt)
@@ -1040,7 +1040,7 @@ namespace TextCompare
                     for (int i = 0; i < (changed.Count); i++)
                     {
                         int idx = changed[i];
-                        string line = target[idx].ToString();
+                        string line = target[idx];
                         list1.Add(line);
                     }
                 }
@@ -1052,7 +1052,7 @@ namespace TextCompare
                     for (int i = 0; i < (notFound.Count); i++)
                     {
                         int idx = notFound[i];
-                        string line = target[idx].ToString();
+                        string line = target[idx];
                         notFoundLines.Add(line);
                     }
                 }
@@ -1085,7 +1085,7 @@ namespace TextCompare
                         {
                             for (int i = 0; i < countAll; i++)
                             {
-                                if (list1.Contains(list2[i].ToString())) changed.Add(i);
+                                if (list1.Contains(list2[i])) changed.Add(i);
                                 else notFound.Add(i);
                             }
                         }
@@ -1093,7 +1093,7 @@ namespace TextCompare
                         {
                             for (int i = 0; i < countAll; i++)
                             {
-                                if (notFoundLines.Contains(list2[i].ToString())) notFound.Add(i);
+                                if (notFoundLines.Contains(list2[i])) notFound.Add(i);
                                 else changed.Add(i);
                             }
                         }
@@ -1122,7 +1122,7 @@ namespace TextCompare
         {
             try
             {
-                if (Convert.ToBoolean(RememberLayoutMenuItem.IsChecked))
+                if (RememberLayoutMenuItem.IsChecked)
                 {
                     _settings.Write("TextCompareFilePosition", "LocationOption", "1");
                     Save_Window_Location_Settings();
@@ -1132,7 +1132,7 @@ namespace TextCompare
                     _settings.Write("TextCompareFilePosition", "LocationOption", "0");
                 }
 
-                if (Convert.ToBoolean(SyncScrollMenuItem.IsChecked))
+                if (SyncScrollMenuItem.IsChecked)
                 {
                     _settings.Write("TextCompareFilePosition", "HighlightTextOption", "1");
                 }
@@ -1237,7 +1237,7 @@ namespace TextCompare
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
