@@ -147,7 +147,7 @@ namespace TextCompare
                 // ignored
             }
 
-            string setHelp = @"To open text files in Text Compare, if double clicked then by default choose it to open with this application, else -"
+            string helpText = @"To open text files in Text Compare, if double clicked then by default choose it to open with this application, else -"
                              + Environment.NewLine +
                              Environment.NewLine + @"1. Open from Shortcut on Desktop or Quick Launch Bar" + Environment.NewLine +
                              @"2. Inbuilt browse option" + Environment.NewLine + @"3. Drag n Drop a file into Text Box" + Environment.NewLine +
@@ -178,7 +178,7 @@ namespace TextCompare
                     }
                     else
                     {
-                        MessageBox.Show(setHelp, @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show(helpText, @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                 }
                 if (cmdArgumentsFromCLI.Length == 4)
@@ -204,13 +204,13 @@ namespace TextCompare
                     }
                     else
                     {
-                        MessageBox.Show(setHelp, @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                        MessageBox.Show(helpText, @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                 }
             }
             catch (Exception)
             {
-                MessageBox.Show(setHelp, @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(helpText, @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
 
@@ -437,8 +437,8 @@ namespace TextCompare
                 // shows the message and stops before any worker starts.
                 try
                 {
-                    string fixCRLF = _leftLines[1];
-                    fixCRLF = _rightLines[1];
+                    string secondLine = _leftLines[1];
+                    secondLine = _rightLines[1];
                 }
                 catch (Exception)
                 {
@@ -456,14 +456,14 @@ namespace TextCompare
                 Button btnCompare = sender as Button;
                 string btnCompareName = btnCompare?.Name;
 
-                List<object> button = new List<object>();
-                button.Add(btnCompareName);
+                List<object> argument = new List<object>();
+                argument.Add(btnCompareName);
 
                 // Both workers receive the same argument: a list holding the clicked button's
                 // Name. The DoWork handlers compare it against the literal button names, so
                 // renaming those buttons in XAML stops all comparison.
-                _leftWorker.RunWorkerAsync(button);
-                _rightWorker.RunWorkerAsync(button);
+                _leftWorker.RunWorkerAsync(argument);
+                _rightWorker.RunWorkerAsync(argument);
 
                 _timer.Interval = 1000;
                 _timer.Elapsed += (timerSender, elapsedArgs) => { return; };
@@ -537,9 +537,9 @@ namespace TextCompare
 
             // The first sum holds left-side differences and the second right-side ones. Zero in
             // total means neither side has a changed or missing line.
-            int numberOfDiffLines = _leftNotFound.Count() + _leftChanged.Count();
-            int numberOfSameLines = _rightNotFound.Count() + _rightChanged.Count();
-            int allNumberOfLines = numberOfDiffLines + numberOfSameLines;
+            int leftDifferenceCount = _leftNotFound.Count() + _leftChanged.Count();
+            int rightDifferenceCount = _rightNotFound.Count() + _rightChanged.Count();
+            int allDifferenceCount = leftDifferenceCount + rightDifferenceCount;
 
             string file1Encoding = EncodingDetector.DetectEncoding(file1);
             string file2Encoding = EncodingDetector.DetectEncoding(file2);
@@ -550,47 +550,47 @@ namespace TextCompare
             // cleared so later button clicks show it.
             if (_fromCommandLine == false)
             {
-                string distripString;
+                string message;
 
                 // Which message appears depends on whether there are differences and whether the
                 // detected encodings of the two files are equal.
-                if (allNumberOfLines == 0 && file1Encoding == file2Encoding)
+                if (allDifferenceCount == 0 && file1Encoding == file2Encoding)
                 {
-                    distripString =
+                    message =
                         @"Cool! [ File1 and File2 text were compared but found SAME files with same name! ]   [ 0 difference ]";
 
                     MessageBox.Show(
-                        this, distripString,
+                        this, message,
                         @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
 
-                if (allNumberOfLines == 0 && file1Encoding != file2Encoding)
+                if (allDifferenceCount == 0 && file1Encoding != file2Encoding)
                 {
-                    distripString =
+                    message =
                         @"Damn! [ File1 and File2 text were compared and found SAME but files are different names ]   [ 0 difference ]";
 
                     MessageBox.Show(
-                        this, distripString,
+                        this, message,
                         @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
-                if (allNumberOfLines != 0 && file1Encoding == file2Encoding)
+                if (allDifferenceCount != 0 && file1Encoding == file2Encoding)
                 {
-                    distripString =
+                    message =
                         @"Yuck! [ File1 and File2 text were compared and found difference with same file name ]";
 
                     MessageBox.Show(
-                        this, distripString,
+                        this, message,
                         @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     return;
                 }
 
-                string result_YouWilBeGr8TellMe =
+                message =
                                             @"Ahh!!! A Pickle! But.. Yummy! [ File1 and File2 text were compared and found difference ]";
 
                 MessageBox.Show(
-                    this, result_YouWilBeGr8TellMe,
+                    this, message,
                     @"Information", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             else
@@ -732,15 +732,15 @@ namespace TextCompare
 
             if ((filtered && showDiff) || (filtered && showSame) || (filtered && showUnique))
             {
-                int countUnMatch = notFound.Count;
-                int countMatch = changed.Count;
+                int notFoundCount = notFound.Count;
+                int changedCount = changed.Count;
 
                 string[] lines = list2.ToArray();
 
                 // In filtered modes the box shows list2, so the indices in changed and notFound
                 // are positions in list2, not file line numbers.
                 rTxt.Lines = lines;
-                string getLine = string.Empty;
+                string line = string.Empty;
 
                 if (filtered)
                 {
@@ -748,7 +748,7 @@ namespace TextCompare
                     {
                         _refreshAt = _refreshStart;
 
-                        if (countUnMatch >= countMatch)
+                        if (notFoundCount >= changedCount)
                         {
                             rTxt.SelectAll();
                             rTxt.SelectionBackColor = color2;
@@ -760,10 +760,10 @@ namespace TextCompare
 
                                 // The selection length is the displayed line length, which already
                                 // includes the number prefix added by Compare.
-                                getLine = lines[idx];
-                                int getAmount = getLine.Length;
+                                line = lines[idx];
+                                int lineLength = line.Length;
 
-                                rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), getAmount);
+                                rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lineLength);
                                 rTxt.SelectionBackColor = color1;
 
                                 // RefreshDisplay advances _refreshAt by _refreshStep. Repaints
@@ -775,7 +775,7 @@ namespace TextCompare
                             }
                         }
 
-                        if (countMatch > countUnMatch)
+                        if (changedCount > notFoundCount)
                         {
                             rTxt.SelectAll();
                             rTxt.SelectionBackColor = color1;
@@ -785,10 +785,10 @@ namespace TextCompare
                             {
                                 int idx = notFound[i];
 
-                                getLine = lines[idx];
-                                int getAmount = getLine.Length;
+                                line = lines[idx];
+                                int lineLength = line.Length;
 
-                                rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), getAmount);
+                                rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lineLength);
                                 rTxt.SelectionBackColor = color2;
 
                                 if (i == _refreshAt)
@@ -831,21 +831,21 @@ namespace TextCompare
                 rTxt.Lines = target;
                 Forms.Application.DoEvents();
 
-                // countMinusCount is the number of lines with no difference. With 100 lines, 30
-                // not found and 10 changed, it is 60, so the branch at 1004 runs.
-                int countMinusCount = count - differenceCount;
+                // unchangedCount is the number of lines with no difference. With 100 lines, 30
+                // not found and 10 changed, it is 60, so the second branch below runs.
+                int unchangedCount = count - differenceCount;
 
                 // When differences are at least half the file, the whole box is filled with the
                 // majority difference colour. The minority difference lines and unchanged lines
                 // are then repainted.
-                if (countMinusCount <= differenceCount)
+                if (unchangedCount <= differenceCount)
                 {
                     _refreshAt = _refreshStart;
 
-                    // Each displayed line is the number, then ". ", then the text. lc is the
-                    // number width plus those 2 characters. With 120 lines, lc = 5, so "007. abc"
-                    // is selected as 5 + 3 characters.
-                    int lc = countLength + 2;
+                    // Each displayed line is the number, then ". ", then the text. prefixLength is
+                    // the number width plus those 2 characters. With 120 lines, prefixLength = 5, so
+                    // "007. abc" is selected as 5 + 3 characters.
+                    int prefixLength = countLength + 2;
 
                     if (notFoundCount >= changedCount)
                     {
@@ -854,7 +854,7 @@ namespace TextCompare
 
                         for (int i = 0; i < changed.Count; i++)
                         {
-                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lc + original[changed[i]].Length);
+                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), prefixLength + original[changed[i]].Length);
                             rTxt.SelectionBackColor = color1;
 
                             if (i == _refreshAt)
@@ -873,7 +873,7 @@ namespace TextCompare
 
                         for (int i = 0; i < notFound.Count; i++)
                         {
-                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lc + original[notFound[i]].Length);
+                            rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), prefixLength + original[notFound[i]].Length);
                             rTxt.SelectionBackColor = color2;
 
                             if (i == _refreshAt)
@@ -889,7 +889,7 @@ namespace TextCompare
 
                     for (int i = 0; i < unchanged.Count(); i++)
                     {
-                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(unchanged[i]), lc + original[unchanged[i]].Length);
+                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(unchanged[i]), prefixLength + original[unchanged[i]].Length);
                         rTxt.SelectionBackColor = System.Drawing.Color.WhiteSmoke;
 
                         // Unlike the loops above, this repaints after every unchanged line.
@@ -899,14 +899,14 @@ namespace TextCompare
 
                 // When unchanged lines dominate, the default background stays and only the
                 // difference lines are coloured.
-                if (countMinusCount > differenceCount)
+                if (unchangedCount > differenceCount)
                 {
-                    int lc = countLength + 2;
+                    int prefixLength = countLength + 2;
                     _refreshAt = _refreshStart;
 
                     for (int i = 0; i < notFound.Count; i++)
                     {
-                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), lc + original[notFound[i]].Length);
+                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(notFound[i]), prefixLength + original[notFound[i]].Length);
                         rTxt.SelectionBackColor = color2;
 
                         if (i == _refreshAt)
@@ -919,7 +919,7 @@ namespace TextCompare
 
                     for (int i = 0; i < changed.Count; i++)
                     {
-                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), lc + original[changed[i]].Length);
+                        rTxt.Select(rTxt.GetFirstCharIndexFromLine(changed[i]), prefixLength + original[changed[i]].Length);
                         rTxt.SelectionBackColor = color1;
 
                         if (i == _refreshAt)
@@ -1057,8 +1057,8 @@ namespace TextCompare
                     }
                 }
 
-                int inUn = notFoundLines.Count();
-                int outUn = list1.Count();
+                int notFoundLineCount = notFoundLines.Count();
+                int changedLineCount = list1.Count();
 
                 // list2 is what the filtered view displays: notFound lines first, then changed
                 // lines. Diff mode re-sorts it afterwards.
@@ -1081,7 +1081,7 @@ namespace TextCompare
 
                         // Only one of the two line lists is searched per entry. Whatever is not
                         // found in it is put in the other index list.
-                        if (inUn > outUn)
+                        if (notFoundLineCount > changedLineCount)
                         {
                             for (int i = 0; i < countAll; i++)
                             {
@@ -1168,9 +1168,9 @@ namespace TextCompare
 
             if (retVal >= 0)
             {
-                int indexToText = txt.Text.Trim().Length;
-                rTxt.Select(retVal, indexToText);
-                startIndex = retVal + indexToText;
+                int matchLength = txt.Text.Trim().Length;
+                rTxt.Select(retVal, matchLength);
+                startIndex = retVal + matchLength;
             }
             else
             {
@@ -1261,15 +1261,15 @@ namespace TextCompare
                     if (_settings.Read("TextCompareFilePosition", "LocationOption") == "1")
                     {
                         RememberLayoutMenuItem.IsChecked = true;
-                        double ps1 = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Top"));
-                        double ps2 = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Left"));
-                        double ps3 = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Height"));
-                        double ps4 = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Width"));
+                        double top = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Top"));
+                        double left = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Left"));
+                        double height = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Height"));
+                        double width = Convert.ToDouble(_settings.Read("TextCompareFilePosition", "Width"));
 
-                        Top = ps1;
-                        Left = ps2;
-                        this.Height = ps3;
-                        Width = ps4;
+                        Top = top;
+                        Left = left;
+                        this.Height = height;
+                        Width = width;
 
                         if (_settings.Read("TextCompareFilePosition", "StartState") == "1")
                         {
