@@ -681,9 +681,9 @@ namespace TextCompare
             CompareProgressBar.IsIndeterminate = true;
             ProgressGroup.Visibility = Visibility.Visible;
             ModesGroup.IsEnabled = false;
-            LeftPanelGroup.IsEnabled = false;
-            ActionsGroup.IsEnabled = false;
-            RightPanelGroup.IsEnabled = false;
+            FilesGroup.IsEnabled = false;
+            LeftFileGroup.IsEnabled = false;
+            RightFileGroup.IsEnabled = false;
         }
 
         void RestoreControls()
@@ -691,9 +691,9 @@ namespace TextCompare
             CompareProgressBar.IsIndeterminate = false;
             ProgressGroup.Visibility = Visibility.Hidden;
             ModesGroup.IsEnabled = true;
-            LeftPanelGroup.IsEnabled = true;
-            ActionsGroup.IsEnabled = true;
-            RightPanelGroup.IsEnabled = true;
+            FilesGroup.IsEnabled = true;
+            LeftFileGroup.IsEnabled = true;
+            RightFileGroup.IsEnabled = true;
 
             // Disposing a BackgroundWorker does not remove its DoWork handlers, so the same
             // workers are reused on the next compare.
